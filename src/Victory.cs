@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Victory : MonoBehaviour {
+
+	void goooo() {
+		// Progress is cleared before the menu loads.
+		PrefManager.instance.resetProgress();
+		LoadManager.instance.changeScene("Menu");
+	}
+
+	void Update() {
+		if(Input.anyKeyDown) goooo();
+	}
+}
