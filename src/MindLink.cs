@@ -120,6 +120,10 @@ public class MindLink : MonoBehaviour {
 	}
 
 
+	void OnMouseDown() {
+		attemptControl();
+	}
+
 	public void attemptControl() {
 		// Control can only move to a node reached from the network; if active is already set,
 		// nothing happens.

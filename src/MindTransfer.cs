@@ -39,6 +39,6 @@ public class MindTransfer : MonoBehaviour {
 		}
 
 		// Volume peaks at t = 0.5 and drops to 0.5 at t = 0 or 1, as t restarts at each hop.
-		GetComponentInChildren<AudioSource> ().volume = 1 - 2 * Mathf.Abs (t - 0.5f) * (2 * Mathf.Abs (t - 0.5f));
+		GetComponentInChildren<AudioSource> ().volume = 1 - Mathf.Abs (t - 0.5f) * (2 * Mathf.Abs (t - 0.5f));
 	}
 }
