@@ -8,8 +8,8 @@ namespace UnityEngine {
 		public string name;
 		internal bool destroyed;
 
-		static bool alive (Object o) { return !(o is null) && !o.destroyed; }
-		// As in Unity, a destroyed object compares equal to null.
+		static bool alive (Object o) { return !(o is null) && !o.destroyed && !(o is Component c && c.gameObject.destroyed); }
+		// As in Unity, a destroyed object, or a component of one, compares equal to null.
 		public static bool operator == (Object a, Object b) { return ReferenceEquals (a, b) || !alive (a) && !alive (b); }
 		public static bool operator != (Object a, Object b) { return !(a == b); }
 		public override bool Equals (object o) { return o is Object b && this == b; }
