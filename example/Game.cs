@@ -109,6 +109,9 @@ public static class Game {
 			LineRenderer lines = o.GetComponent<LineRenderer> ();
 			for (int i = 1; lines != null && i < lines.positionCount; i += 2)
 				line += ", linked to " + UnityEngine.Object.FindObjectsOfType<MindLink> ().First (m => (Vector2)m.transform.position == (Vector2)lines.GetPosition (i)).gameObject.name;
+			Text t = o.GetComponent<Text> ();
+			if (t != null && t.enabled && t.text != "")
+				line += " text " + t.text.Replace ('\n', ' ');
 			if (o.GetComponent<MindDoor> () != null)
 				line += o.GetComponent<BoxCollider2D> ().enabled ? ", shut" : ", open";
 			if (o.GetComponent<MindLink> () != null && o.GetComponent<MindLink> ().active)
