@@ -114,9 +114,9 @@ public static class Game {
 				line += " text " + t.text.Replace ('\n', ' ');
 			if (o.GetComponent<MindDoor> () != null)
 				line += o.GetComponent<BoxCollider2D> ().enabled ? ", shut" : ", open";
-			if (o.GetComponent<MindLink> () != null && o.GetComponent<MindLink> ().active)
+			if (o.GetComponent<MindLink> ()?.active == true)
 				line += ", in control";
-			if (o.GetComponent<PlayerController> () != null && o.GetComponent<PlayerController> ().control)
+			if (o.GetComponent<PlayerController> ()?.control == true)
 				line += ", moved by the player";
 			output.WriteLine (line);
 		}
