@@ -72,9 +72,7 @@ public class NPCBehavior : MonoBehaviour
 
     public void terminalIncomplete()
     {
-        // textOn is only stopped when another message type is showing; the same type just restarts
-        // over itself, leaving the earlier coroutine running alongside.
-        if(textType != "incomplete" && textType != "")
+        if(textType != "")
             StopCoroutine(textOn); //in case current text is lingering
         textOn = StartCoroutine(incompleteKey());
     }
@@ -248,7 +246,7 @@ public class NPCBehavior : MonoBehaviour
 
     public void noConnection()
     {
-        if(textType != "noConnect" && textType != "")
+        if(textType != "")
             StopCoroutine(textOn); //in case current text is lingering
         textOn = StartCoroutine(outOfRange());
     }
@@ -275,7 +273,7 @@ public class NPCBehavior : MonoBehaviour
 
     public void connecting(float time)
     {
-        if(textType != "accessing" && textType != "")
+        if(textType != "")
             StopCoroutine(textOn); //in case current text is lingering
         textOn = StartCoroutine(accessBodyControls(time));
     }
@@ -411,7 +409,7 @@ public class NPCBehavior : MonoBehaviour
                 yield return null;
 
 
-            if (returnAlongPath)
+            if (returnAlongPath && positions.Length > 1)
             {
                 // Walks back from the last entry to positions[0], waiting at each point, which
                 // makes the route ping-pong.

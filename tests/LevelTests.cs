@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -187,6 +188,14 @@ public class PatrolTests {
 		Play.at (2, 2, npc);
 		Game.run (2.5f);
 		Play.at (x, y, npc);
+	}
+
+	[Fact]
+	public void anNpcWithOneWaypointThatReturnsAlongItsPathKeepsTheFramesRunning () {
+		NPCBehavior npc = walker (new Vector2 (0, 0));
+		npc.returnAlongPath = true;
+		Assert.True (Task.Run (() => Game.run (3)).Wait (10000), "the frames hang");
+		Play.at (0, 0, npc);
 	}
 
 	[Fact]
