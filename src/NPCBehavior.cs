@@ -430,8 +430,8 @@ public class NPCBehavior : MonoBehaviour
             }
             else if (positions.Length != 0)
 	        {
-                // Without returnAlongPath the NPC waits at the last point, then goes straight back
-                // to positions[0] to loop.
+                // Without returnAlongPath, or with one point, the NPC waits at the last point, then goes
+                // straight back to positions[0] to loop.
                 yield return new WaitForSeconds(delayAtPosition[positions.Length-1]);
                 if (!hasCovfefe)
                 {
