@@ -153,7 +153,7 @@ public class MindLink : MonoBehaviour {
 	void formConnections() {
 		foreach(MindLink m in allLinks) {
 			if (this != m) {
-				RaycastHit2D hit = Physics2D.Linecast((Vector2)transform.position, (Vector2)m.gameObject.transform.position, layermask);
+				RaycastHit2D hit = Physics2D.Linecast(transform.position, m.transform.position, layermask);
 				if (hit.collider == null) {
 					// Links are kept symmetric: adding or removing always touches both nodes'
 					// lists.
@@ -166,20 +166,20 @@ public class MindLink : MonoBehaviour {
 					// link to the network snaps.
 					if (_network.Contains (m) && m.connectedToZero) {
 
-						GameObject g = (GameObject) Instantiate(breakCon);
+						GameObject g = Instantiate(breakCon);
 						g.transform.position = transform.position + ((m.transform.position - transform.position)/2);
-						g = (GameObject) Instantiate(breakCon);
+						g = Instantiate(breakCon);
 						g.transform.position = transform.position + ((m.transform.position - transform.position)*3/4);
 
-						g = (GameObject) Instantiate(breakCon);
+						g = Instantiate(breakCon);
 						g.transform.position = transform.position + ((m.transform.position - transform.position)/4);
-						g = (GameObject) Instantiate(breakCon);
+						g = Instantiate(breakCon);
 						g.transform.position = transform.position + ((m.transform.position - transform.position)*5/8);
-						g = (GameObject) Instantiate(breakCon);
+						g = Instantiate(breakCon);
 						g.transform.position = transform.position + ((m.transform.position - transform.position)*3/8);
-						g = (GameObject) Instantiate(breakCon);
+						g = Instantiate(breakCon);
 						g.transform.position = transform.position + ((m.transform.position - transform.position)*1/8);
-						g = (GameObject) Instantiate(breakCon);
+						g = Instantiate(breakCon);
 						g.transform.position = transform.position + ((m.transform.position - transform.position)*7/8);
 
 
@@ -205,7 +205,7 @@ public class MindLink : MonoBehaviour {
 
 	void joinSkynet(List<MindLink> m, float t) {
 		Invoke ("becomeActive", t);
-		GameObject g = (GameObject)Instantiate (mindTransfer);
+		GameObject g = Instantiate (mindTransfer);
 		MindTransfer mt = g.GetComponent<MindTransfer> ();
 		List<Vector2> l = new List<Vector2>();
 		for (int i = m.Count-1; i > -1; i--) {
