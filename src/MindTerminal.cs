@@ -9,17 +9,17 @@ public class MindTerminal : MonoBehaviour {
 	/// <summary>
 	/// The MindLink on the same object supplies the network state shown by the sprite.
 	/// </summary>
-	private MindLink dad;
+	private MindLink link;
 
 	// Use this for initialization
 	void Start () {
 		spr = GetComponent<SpriteRenderer> ();
-		dad = GetComponent<MindLink> ();
+		link = GetComponent<MindLink> ();
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		if (dad.connectedToZero)
+		if (link.connectedToZero)
 			spr.sprite = engaged;
 		else 
 			spr.sprite = disengaged;

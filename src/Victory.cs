@@ -2,13 +2,13 @@ using UnityEngine;
 
 public class Victory : MonoBehaviour {
 
-	void goooo() {
+	void returnToMenu() {
 		// Progress is cleared before the menu loads.
 		PrefManager.instance.resetProgress();
 		LoadManager.instance.changeScene("Menu");
 	}
 
 	void Update() {
-		if(Input.anyKeyDown) goooo();
+		if(Input.anyKeyDown) returnToMenu();
 	}
 }
